@@ -228,7 +228,7 @@ public class IdleDog : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragH
             // does.
             if (racingDogs.Count() >= racingDogCapacity)
             {
-                stage.ShowHint(Resources.Load<Sprite>("Texture2D/paodao"), GameConfig.Shared.GetLocalString("NoSpace_Runway"));
+                stage.ShowHint(Resources.Load<Sprite>("Texture2D/paodao"), GameConfig.Shared.GetLocalString("NoSpace_Runway"), true);
 
                 transform.SetParent(oldParent);
                 transform.position = oldPosition;

@@ -223,7 +223,7 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 			else if (controller.state.NoobStep == NoobStepType.Wait2 ||
 					 controller.state.NoobStep == NoobStepType.DogShop ||
 					 controller.state.NoobStep == NoobStepType.IceWorld ||
-					 controller.state.NoobStep == NoobStepType.None)
+					 controller.state.NoobStep == NoobStepType.NoobCompleted)
 			{
 				var boxIndex = GetValidBoxIndex();
 				if (boxIndex < 0)
@@ -704,7 +704,7 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 	}
 
 	/// <summary>
-	/// Picks a random box among the unlocked ones that are empty and in the Normal state. Returns
+	/// Picks a random box among the unlocked ones that are empty and in the Empty state. Returns
 	/// -1 when there is none.
 	/// </summary>
 	public int GetValidBoxIndex()
@@ -713,7 +713,7 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 		var validIndexes = new List<int>();
 		for (var i = 0; i < BoxCount(); i++)
 		{
-			if (data.DogePlaceStates[i].ID == null && boxes[i].state == BoxState.Normal)
+			if (data.DogePlaceStates[i].ID == null && boxes[i].state == BoxState.Empty)
 			{
 				validIndexes.Add(i);
 			}
@@ -765,7 +765,7 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 	{
 		if (controller.state.NoobStep != NoobStepType.Wait2 &&
 			controller.state.NoobStep != NoobStepType.IceWorld &&
-			controller.state.NoobStep != NoobStepType.None)
+			controller.state.NoobStep != NoobStepType.NoobCompleted)
 		{
 			return false;
 		}

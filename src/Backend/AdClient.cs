@@ -55,7 +55,7 @@ namespace Backend {
             backends.OnInterstitialChanged -= OnInterstitialChangedDelegate;
         }
 
-        public void ShowRewardedVideo(Action completedCallback, Action closedCallback) {
+        public void ShowRewardedVideo(Action completedCallback, Action closedCallback = null) {
             Debug.Log("ShowRewardedVideo");
             backends.ShowRewardedVideo(completedCallback, closedCallback);
         }
