@@ -229,7 +229,7 @@ public class GameConfig
         float right = 100;
         int top = 400;
         float r = 340;
-        float circumference = 2 * Mathf.PI * r + 2 * top + 2 * right;
+        float circumference = 2 * Mathf.PI * r + 4 * top + 4 * right;
         // Tolerance so a point that lands on a segment end, with float error, still matches the
         // next segment's test.
         float deltaX = 10;
@@ -379,7 +379,7 @@ public class GameConfig
     /// Cost grows by e^0.1613 ≈ 1.175 per purchase, and the flag takes 20% off. Example: BaseCost
     /// 100 with times 10 gives about 502, or 401 discounted.
     /// </summary>
-    internal double GetCostMoney(string dogID, int times, bool is20Per)
+    internal double GetCostMoney(string dogID, int times = 0, bool is20Per = false)
     {
         double eRate = 0.1613;
         var c = DogConfigs[dogID].BaseCost * Math.Exp(eRate * times) * (is20Per ? 0.8 : 1);
@@ -459,8 +459,7 @@ public class GameConfig
 
     public GameObject GetDogRunPrefab(string dogID)
     {
-        var resource = Shared.DogConfigs[dogID].Name;
-        return RacingDogPrefabs[resource];
+        return RacingDogPrefabs[dogID];
     }
 
     /// <summary>
