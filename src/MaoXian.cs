@@ -73,6 +73,7 @@ public class MaoXian : MonoBehaviour, IPointerClickHandler
         {
             stage.accelerator.GetComponent<AdClient>().ShowRewardedVideo(() =>
             {
+                stage.data.Money += profit;
                 var profitList = new System.Collections.Generic.List<double> { profit };
                 stage.ShowOfflineComplete(profitList);
             });

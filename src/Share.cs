@@ -111,6 +111,7 @@ public class Share : MonoBehaviour
                 Stage stage = GetComponentInParent<Stage>();
                 double profit = GameConfig.Shared.GetShareProfit(stage.data);
                 Debug.Log("Profit: " + profit);
+                stage.data.Money += profit;
 
                 string tip = GameConfig.Shared.GetLocalString("Share_Award");
                 stage.ShowHint(Resources.Load<Sprite>("Texture2D/coin_2_s"), tip, false, () =>
