@@ -44,10 +44,10 @@ public class Box : MonoBehaviour
             {
                 if (data.IsOnRace)
                 {
-                    LoadDog(data.ID);
-                    // Only the idle and static dogs exist at this point; the racing dog is created
-                    // one frame later from the saved position.
+                    // The saved position is taken before LoadDog resets it; the racing dog is
+                    // created from it one frame later, once the idle and static dogs exist.
                     StartCoroutine(LoadRacingDogRoutine(data.NowPos));
+                    LoadDog(data.ID);
                 }
                 else
                 {

@@ -6,26 +6,21 @@ using Xunit;
 /// <summary>The stage's counters and the popups' controls, through the views and the game's code.</summary>
 public class ViewTests
 {
-    static void Racing(GameState state, int level, int racers)
-    {
-        state.StageDatas[0].Level = level;
-        for (int i = 0; i < racers; i++)
-        {
-            var place = state.StageDatas[0].DogePlaceStates[i];
-            place.ID = "Cat1_1";
-            place.IsOnRace = true;
-            place.NowPos = new PosAndAngle(440, 300 - 200 * i, 90);
-        }
-    }
-
     [Fact]
     public void BoardCountsRacersAndShowsTheBonusWhenFull()
     {
-        var play = new Play(s => Racing(s, 3, 2)).Start();
-        Assert.Equal("2/3", play.Text("P/OtherLayer/Board/Normal/Text"));
+        var play = new Play(s =>
+        {
+            s.StageDatas[0].Level = 2;
+            s.StageDatas[0].DogePlaceStates[0].ID = s.StageDatas[0].DogePlaceStates[1].ID = "Cat1_1";
+        }).Start();
+        var footprints = play.Find("P/BackgroundLayer/RunwayPanel/Runway/Footprints");
+        Assert.Equal("0/2", play.Text("P/OtherLayer/Board/Normal/Text"));
+        play.Drag(play.Dog(0), footprints).Step();
+        Assert.Equal("1/2", play.Text("P/OtherLayer/Board/Normal/Text"));
         Assert.Equal(BoardState.Normal, play.Get<Board>("P/OtherLayer/Board").GetState());
 
-        play = new Play(s => Racing(s, 2, 2)).Start();
+        play.Drag(play.Dog(1), footprints).Step();
         Assert.Equal("+10%", play.Text("P/OtherLayer/Board/Full/Text"));
         Assert.False(play.Find("P/OtherLayer/Board/Normal").gameObject.activeSelf);
         Assert.Equal(BoardState.Full, play.Get<Board>("P/OtherLayer/Board").GetState());

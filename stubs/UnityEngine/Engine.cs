@@ -66,23 +66,18 @@ namespace UnityEngine
             sceneOperation = operation;
         }
 
-        /// <summary>One frame: Start, Update, coroutines, end-of-frame waits, then destruction.</summary>
+        /// <summary>
+        /// One frame: Start for new scripts, Update, coroutines, Start for the scripts made meanwhile,
+        /// end-of-frame waits, then destruction.
+        /// </summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
             inFrame = true;
-            var current = behaviours.ToList();
-            foreach (var behaviour in current)
+            RunStarts();
+            foreach (var behaviour in behaviours.Where(b => b.started).ToList())
             {
-                if (!behaviour.started && Live(behaviour) && behaviour.isActiveAndEnabled)
-                {
-                    behaviour.started = true;
-                    Send(behaviour, "Start");
-                }
-            }
-            foreach (var behaviour in current)
-            {
-                if (behaviour.started && Live(behaviour) && behaviour.isActiveAndEnabled) Send(behaviour, "Update");
+                if (Live(behaviour) && behaviour.isActiveAndEnabled) Send(behaviour, "Update");
             }
             RunAll(nextFrame);
             foreach (var wait in waiting.ToList())
@@ -91,6 +86,7 @@ namespace UnityEngine
                 if (wait.instruction is WaitForSeconds && Time.time < wait.until) continue;
                 Resume(wait);
             }
+            RunStarts();
             inFrame = false;
             for (var ready = EndOfFrameWaits(); ready.Any(); ready = EndOfFrameWaits())
             {
@@ -106,6 +102,22 @@ namespace UnityEngine
                 sceneOperation.isDone = true;
             }
         }
+
+        /// <summary>Start, once, for every awakened script not started yet, including those these Starts make.</summary>
+        static void RunStarts()
+        {
+            for (var pending = PendingStarts(); pending.Count > 0; pending = PendingStarts())
+            {
+                foreach (var behaviour in pending)
+                {
+                    behaviour.started = true;
+                    Send(behaviour, "Start");
+                }
+            }
+        }
+
+        static List<MonoBehaviour> PendingStarts() =>
+            behaviours.Where(b => !b.started && Live(b) && b.isActiveAndEnabled).ToList();
 
         static List<Waiting> EndOfFrameWaits() =>
             waiting.Where(w => w.instruction is WaitForEndOfFrame && w.frame <= Time.frameCount).ToList();
