@@ -23,6 +23,7 @@ public class Play
     public Play(Action<GameState> save = null)
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(0);
         Application.platform = RuntimePlatform.LinuxPlayer;
         Screen.SetResolution(1080, 1920, false);
         var prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
