@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -43,8 +44,11 @@ namespace Host
                 if (now >= waitUntil && lines.TryTake(out var command))
                 {
                     Console.WriteLine("> " + command);
-                    var words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    switch (words.FirstOrDefault())
+                    // The command word, then paths: each path starts with "/" and may hold spaces.
+                    var space = command.Trim().IndexOf(' ');
+                    var words = space < 0 ? new[] { command.Trim() }
+                        : new[] { command.Trim().Substring(0, space) }.Concat(Regex.Split(command.Trim().Substring(space + 1).Trim(), " +(?=/)")).ToArray();
+                    switch (words[0])
                     {
                         case "wait":
                             waitUntil = now + double.Parse(words[1], CultureInfo.InvariantCulture);
@@ -81,7 +85,7 @@ namespace Host
         /// <summary>tap PATH, drag PATH TO, tree [PATH].</summary>
         static void Execute(string[] words)
         {
-            var command = words.FirstOrDefault();
+            var command = words[0];
             var target = words.Length > 1 ? Engine.FindPath(words[1]) : null;
             if (words.Length > 1 && target == null)
             {
