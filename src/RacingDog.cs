@@ -78,7 +78,7 @@ public class RacingDog : MonoBehaviour, IPointerClickHandler
 		float speed = box.stage.GetSpeed(box.data.ID);
 		if (box.data.DogeRunStateNow == DogeRunState.Clicked) {
 			// A tapped dog runs at half speed until DelayedSlow resets it.
-			speed /= 2;
+			speed *= 2;
 		}
 		if (tail != null) {
 			TrailRenderer trail = tail.GetComponent<TrailRenderer>();

@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Waiting> waiting = new List<Waiting>();
         static readonly List<(Object target, float at)> destroying = new List<(Object, float)>();
-        static readonly List<Action> nextFrame = new List<Action>();
+        static readonly List<(int frame, Action action)> nextFrame = new List<(int, Action)>();
         static readonly List<Action> endOfFrame = new List<Action>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static string sceneToLoad;
@@ -79,7 +79,11 @@ namespace UnityEngine
             {
                 if (Live(behaviour) && behaviour.isActiveAndEnabled) Send(behaviour, "Update");
             }
-            RunAll(nextFrame);
+            foreach (var later in nextFrame.Where(l => l.frame < Time.frameCount).ToList())
+            {
+                nextFrame.Remove(later);
+                Guard(later.action);
+            }
             foreach (var wait in waiting.ToList())
             {
                 if (wait.instruction is WaitForEndOfFrame || wait.frame >= Time.frameCount) continue;
@@ -129,7 +133,7 @@ namespace UnityEngine
             foreach (var action in now) Guard(action);
         }
 
-        internal static void NextFrame(Action action) => nextFrame.Add(action);
+        internal static void NextFrame(Action action) => nextFrame.Add((Time.frameCount, action));
 
         internal static void EndOfFrame(Action action) => endOfFrame.Add(action);
 
