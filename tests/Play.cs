@@ -24,7 +24,6 @@ public class Play
     {
         Engine.Reset();
         UnityEngine.Random.InitState(0);
-        Application.platform = RuntimePlatform.LinuxPlayer;
         Screen.SetResolution(1080, 1920, false);
         var prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
         Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);

@@ -6,11 +6,11 @@ namespace DragonBones
 {
     public class Animation
     {
-        public bool isPlaying { get; private set; }
+        bool playing;
 
-        public void Play(string animationName = null, int playTimes = -1) => isPlaying = true;
+        public void Play(string animationName = null, int playTimes = -1) => playing = true;
 
-        public void Stop(string animationName = null) => isPlaying = false;
+        public void Stop(string animationName = null) => playing = false;
     }
 
     public class UnityArmatureComponent : MonoBehaviour

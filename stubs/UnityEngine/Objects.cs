@@ -55,8 +55,6 @@ namespace UnityEngine
         internal bool live;
         internal Newtonsoft.Json.Linq.JObject source;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components) : this(name, true)
         {
             Engine.AddRoot(this);

@@ -16,8 +16,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(LogType.Log, message?.ToString());
 
-        public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString());
-
         public static void LogError(object message) => Write(LogType.Error, message?.ToString());
 
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());

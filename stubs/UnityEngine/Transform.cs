@@ -25,9 +25,8 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        /// <summary>Keeps the world position, rotation and scale.</summary>
+        public void SetParent(Transform newParent)
         {
             if (newParent == parentValue) return;
             var go = gameObject;
@@ -40,14 +39,11 @@ namespace UnityEngine
             parentValue = newParent;
             if (newParent != null) newParent.children.Add(this);
             else if (go.live) Engine.roots.Add(go);
-            if (worldPositionStays)
-            {
-                var parentRot = newParent == null ? Matrix3.Identity : newParent.WorldRotation();
-                localRotationValue = parentRot.Transposed() * worldRot;
-                var parentScale = newParent == null ? Vector3.one : newParent.LossyScale();
-                localScaleValue = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-                position = worldPos;
-            }
+            var parentRot = newParent == null ? Matrix3.Identity : newParent.WorldRotation();
+            localRotationValue = parentRot.Transposed() * worldRot;
+            var parentScale = newParent == null ? Vector3.one : newParent.LossyScale();
+            localScaleValue = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+            position = worldPos;
             Engine.ActivationChanged(go, was);
         }
 
@@ -56,8 +52,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => MoveSibling(0);
 
         public void SetAsLastSibling() => MoveSibling(int.MaxValue);
-
-        public int GetSiblingIndex() => parentValue == null ? Engine.roots.IndexOf(gameObject) : parentValue.children.IndexOf(this);
 
         void MoveSibling(int index)
         {
@@ -103,8 +97,6 @@ namespace UnityEngine
             get => TransformPoint(Vector3.zero);
             set => localPositionValue = parentValue == null ? value : parentValue.InverseTransformPoint(value);
         }
-
-        public Vector3 lossyScale => LossyScale();
 
         internal Matrix3 WorldRotation() => parentValue == null ? localRotationValue : parentValue.WorldRotation() * localRotationValue;
 

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-
         public void Invoke()
         {
             foreach (var call in listeners.ToArray()) call();
@@ -32,8 +30,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in listeners.ToArray()) call(arg0);
@@ -45,8 +41,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
 
         public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -107,12 +101,10 @@ namespace UnityEngine.UI
 
         public Color color { get; set; } = Color.white;
 
-        public RectTransform rectTransform => (RectTransform)transform;
-
         /// <summary>The sprite's size; nothing without a sprite.</summary>
         public void SetNativeSize()
         {
-            if (sprite != null) rectTransform.sizeDelta = sprite.rect.size;
+            if (sprite != null) ((RectTransform)transform).sizeDelta = sprite.rect.size;
         }
     }
 
