@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,14 +47,20 @@ public class MenuTests
         Assert.Equal("New theme set!", play.Text("P/PopupLayer/Hint(Clone)/UIHint/UI_hint/Controls/Image/Text"));
     }
 
-    [Fact]
-    public void TheSeventhDogOffersAThemeAndTheRateCountStopsTheRatePrompt()
+    [Theory]
+    [InlineData(0, 0, true)]
+    [InlineData(2, 0, false)]
+    [InlineData(0, 1, false)]
+    public void TheSeventhDogOffersAThemeAndMayAskForARatingUnderTheCountAfterTheStartDate(int rated, int daysToStart, bool asked)
     {
         var play = Owning(6, "Cat1_6");
-        PlayerPrefs.SetInt("RateCount", 2);
+        PlayerPrefs.SetInt("RateCount", rated);
+        var start = GameConfig.Shared.rateStart;
+        GameConfig.Shared.rateStart = DateTime.Now.AddDays(daysToStart);
         MergeFirstTwo(play.Start());
+        GameConfig.Shared.rateStart = start;
         Assert.NotNull(play.Popup<Theme>());
-        Assert.Null(play.Popup<Rate>());
+        Assert.Equal(asked, play.Popup<Rate>() != null);
     }
 
     [Fact]
