@@ -100,7 +100,6 @@ namespace UnityEngine
             if (template?.source == null) throw new NotSupportedException("Only views loaded by Resources.Load can be instantiated");
             var copy = Build(template.source, template.name, true);
             copy.name = template.name + "(Clone)";
-            copy.activeSelfValue = template.activeSelfValue;
             if (parent != null)
             {
                 copy.transform.parentValue = parent;
