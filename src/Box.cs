@@ -65,12 +65,17 @@ public class Box : MonoBehaviour
         // restored.
         if (idleDog != null)
         {
-            idleDog.LoadRacingDog(posAndAngle);
+            // NowPos is local to the dog shadow layer; LoadRacingDog takes a world position.
+            var worldPos = stage.dogShadow.TransformPoint(posAndAngle.Position);
+            idleDog.LoadRacingDog(new PosAndAngle(worldPos.x, worldPos.y, posAndAngle.Angle));
             staticDog.gameObject.SetActive(true);
             data.IsOnRace = true;
             // Maps the accelerator to the run state: 1 when faster, otherwise 0.
             data.DogeRunStateNow = (DogeRunState)(stage.accelerator.IsFaster() ? 1 : 0);
             state = BoxState.IsOnRace;
+            stage.UpdateFootprints();
+            stage.UpdateBoard();
+            stage.UpdateProfits();
         }
     }
 
@@ -228,6 +233,7 @@ public class Box : MonoBehaviour
 
         data.IsCage = true;
         data.ID = dogID;
+        data.CageType = cageType;
 
         state = BoxState.IsCage;
     }

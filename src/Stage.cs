@@ -173,13 +173,16 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 		// Handlers are subscribed first and then called once by hand with the current values, so
 		// the UI matches the saved state without waiting for a change event.
 		data.OnLevelChanged += OnLevelChanged;
-		data.OnExpChanged += OnExpChanged;
 		data.OnMoneyChanged += OnMoneyChanged;
 		data.DogeBuyStates[firstDogID].OnTimesChanged += OnTimesChanged;
 		controller.state.OnNoobStepChanged += OnNoobStepChanged;
 		accelerator.OnTimer += OnTimer;
 
+		// OnLevelChanged zeroes exp, so the saved exp is put back before its handler is subscribed.
+		var savedExp = data.Exp;
 		OnLevelChanged(data.Level);
+		data.Exp = savedExp;
+		data.OnExpChanged += OnExpChanged;
 		OnExpChanged(data.Exp);
 		OnMoneyChanged(data.Money);
 		OnTimesChanged(data.DogeBuyStates[firstDogID].Times,
@@ -1210,7 +1213,7 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 	}
 
 	/// <summary>
-	/// Exp is added only after the stars arrive and the level badge pulses from 1.0 to 1.2 and
+	/// Exp is added as soon as the stars arrive, before the level badge pulses from 1.0 to 1.2 and
 	/// back. It is capped at the requirement, so the surplus from one merge is dropped.
 	/// </summary>
 	private IEnumerator MoveToExpLevel(ParticleSystem expStars, Vector3 fromPos, Transform to, int exp)
@@ -1224,6 +1227,8 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 			yield return null;
 		}
 		Destroy(expStars.gameObject);
+		var need = GameConfig.Shared.RequireExp(data.Level);
+		data.Exp = Math.Min(data.Exp + exp, need);
 		while (to.localScale.x < 1.2f)
 		{
 			to.localScale += new Vector3(0.01f, 0.01f, 0.01f);
@@ -1234,8 +1239,6 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 			to.localScale -= new Vector3(0.01f, 0.01f, 0.01f);
 			yield return null;
 		}
-		var need = GameConfig.Shared.RequireExp(data.Level);
-		data.Exp = Math.Min(data.Exp + exp, need);
 		yield return null;
 	}
 

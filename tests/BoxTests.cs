@@ -59,7 +59,7 @@ public class BoxTests
         Assert.Equal(new[] { null, null, "Cat1_2", "Cat1_2" }, play.Dogs.Take(4));
         Assert.Null(play.Popup<NewDog>());
         Assert.NotNull(play.Box(2).Find("Explode(Clone)"));
-        play.Wait(120);
+        play.Wait(5);
         Assert.Equal(1, play.Data.Exp);
     }
 
@@ -70,7 +70,7 @@ public class BoxTests
         play.Drag(play.Dog(2), play.Dog(3)).Wait(1.5f);
         Assert.Contains("Cat1_2", play.Data.DogeHave);
         Assert.Equal("Pug", play.Text("P/PopupLayer/NewDog(Clone)/Armature/bone_name/Text"));
-        play.Tap("P/PopupLayer/NewDog(Clone)/Button").Wait(200);
+        play.Tap("P/PopupLayer/NewDog(Clone)/Button").Wait(5);
         Assert.Equal(1, play.Data.Exp);
     }
 

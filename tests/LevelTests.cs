@@ -15,17 +15,19 @@ public class LevelTests
         s.NoobStep = step;
     }).Start();
 
-    /// <summary>One merge at a time: the level badge's pulse stalls when two exp stars arrive together.</summary>
-    static void Merge(Play play, int pairs)
-    {
-        for (int i = 0; i < pairs; i++) play.Drag(play.Dog(2 * i), play.Dog(2 * i + 1)).Wait(270);
-    }
-
     [Fact]
     public void ExpFromMergesOpensTheLevelUpWhichOpensABoxAndASlot()
     {
-        var play = Pairs(1, "Cat1_5", 1);
-        Merge(play, 1);
+        var play = new Play(s =>
+        {
+            s.StageDatas[0].DogeHave = Enumerable.Range(1, 12).Select(n => "Cat1_" + n).ToList();
+            var places = s.StageDatas[0].DogePlaceStates;
+            places[0].ID = places[1].ID = "Cat1_2";
+            places[2].ID = "Cat1_3";
+        }).Start();
+        // Two merges into box 1, 0.6 s apart: both exp stars reach the level badge within one pulse.
+        play.Drag(play.Dog(0), play.Dog(1)).Step(36);
+        play.Drag(play.Dog(2), play.Dog(1)).Wait(6);
         Assert.Equal(5, play.Data.Exp);
         var levelUp = play.Popup<LevelUp>();
         Assert.True(levelUp.transform.Find("reward/box").gameObject.activeSelf);
@@ -42,7 +44,8 @@ public class LevelTests
     public void AtMaximumBoxesAndSlotsALevelUpPaysCoins()
     {
         var play = Pairs(12, "Cat1_11", 6);
-        Merge(play, 6);
+        for (int i = 0; i < 6; i++) play.Drag(play.Dog(2 * i), play.Dog(2 * i + 1));
+        play.Wait(8);
         Assert.Equal("1.75M", play.Text("P/PopupLayer/LevelUp(Clone)/reward/coins/Text"));
         Assert.False(play.Find("P/PopupLayer/LevelUp(Clone)/reward/box").gameObject.activeSelf);
         Assert.False(play.Find("P/PopupLayer/LevelUp(Clone)/reward/footprint").gameObject.activeSelf);

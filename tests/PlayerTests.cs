@@ -81,7 +81,7 @@ public class PlayerTests
         Assert.True(play.Stage.boxes[0].data.IsOnRace);
         play.Step(700);
         Assert.Equal(NoobStepType.Back, Step());
-        play.Tap("P/DogLayer/Runway/static").Wait(150);
+        play.Tap("P/DogLayer/Runway/static").Wait(1);
         Assert.Equal(NoobStepType.Open, Step());
         Assert.True(play.Stage.boxes[1].data.IsCage);
 

@@ -41,14 +41,14 @@ public class RaceTests
     {
         var play = Racing(1);
         var racer = play.Find("P/BackgroundLayer/DogShadow/RacingDog(Clone)");
-        var y = racer.position.y;
+        var y = racer.localPosition.y;
         play.Step(10);
-        var normal = racer.position.y - y;
+        var normal = racer.localPosition.y - y;
         play.Tap("P/BackgroundLayer/DogShadow/RacingDog(Clone)");
-        y = racer.position.y;
+        y = racer.localPosition.y;
         play.Step(10);
         Assert.Equal(DogeRunState.Clicked, play.Stage.boxes[1].data.DogeRunStateNow);
-        Assert.Equal(normal / 2, racer.position.y - y, 1);
+        Assert.Equal(normal / 2, racer.localPosition.y - y, 1);
         play.Step(180);
         Assert.Equal(DogeRunState.Normal, play.Stage.boxes[1].data.DogeRunStateNow);
     }
@@ -58,7 +58,7 @@ public class RaceTests
     {
         var play = Racing(2);
         Assert.True(play.Stage.boxes[1].staticDog.gameObject.activeSelf);
-        play.Tap("P/DogLayer/Runway/static").Wait(80);
+        play.Tap("P/DogLayer/Runway/static").Wait(1);
         Assert.False(play.Stage.boxes[1].data.IsOnRace);
         Assert.Equal(BoxState.Idle, play.Stage.boxes[1].state);
         Assert.Equal(play.Box(1).position, play.Dog(1).position);

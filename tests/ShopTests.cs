@@ -40,6 +40,12 @@ public class ShopTests
         play.Step().Tap(Rows + "/DogShopItem(Clone)[2]/Is20Per");
         Assert.Equal("624", rows[2].Find("Buy/Text").GetComponent<Text>().text);
         Assert.True(rows[2].Find("Buy/20Per").GetComponent<Image>().enabled);
+
+        Engine.Quit();
+        Engine.Reset();
+        Engine.LoadScene("MainScene");
+        play.Step();
+        Assert.Contains(play.Stage.boxes, b => b.data.IsCage && b.cage.cageType == CageType.Cage);
     }
 
     [Fact]

@@ -14,7 +14,7 @@ public class SystemTests
     [Fact]
     public void TheGameSavesEveryFiveSecondsAndOnQuitAndRestoresRacersAndTheBoost()
     {
-        var play = new Play(s => s.StageDatas[0].Level = 3).Start();
+        var play = new Play(s => (s.StageDatas[0].Level, s.StageDatas[0].Exp) = (3, 4)).Start();
         play.Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy").Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy");
         play.Drag(play.Stage.boxes.First(b => b.idleDog != null).idleDog.transform, play.Find("P/BackgroundLayer/RunwayPanel/Runway/Footprints"));
         play.Tap("P/BackgroundLayer/Accelerator").Wait(5);
@@ -22,16 +22,19 @@ public class SystemTests
         play.Wait(1);
         Engine.Quit();
         var racer = play.Stage.boxes.Single(b => b.data.IsOnRace);
-        var (index, at, money) = (play.Stage.boxes.IndexOf(racer), racer.racingDog.transform.position, play.Data.Money);
+        var (index, at, money) = (play.Stage.boxes.IndexOf(racer), racer.racingDog.transform.localPosition, play.Data.Money);
 
         Engine.Reset();
         Engine.LoadScene("MainScene");
         play.Step();
         Assert.Equal(3, play.Data.Level);
+        Assert.Equal(4, play.Data.Exp);
         Assert.Equal(money, play.Data.Money, 3);
         Assert.Equal(2, play.Dogs.Count(d => d == "Cat1_1"));
         Assert.True(play.Stage.boxes[index].data.IsOnRace);
-        Assert.Equal(at.y, play.Stage.boxes[index].racingDog.transform.position.y, 0);
+        Assert.Equal(at.y, play.Stage.boxes[index].racingDog.transform.localPosition.y, 0);
+        Assert.Equal("1/3", play.Text("P/OtherLayer/Board/Normal/Text"));
+        Assert.Equal("4/s", play.Text("P/BackgroundLayer/MoneyPanel/Money/MoneyPerSecond"));
         Assert.True(play.Stage.accelerator.IsFaster());
         Assert.InRange(play.Stage.accelerator.remainSeconds, 148, 150);
     }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's (Unity's) prefabs, scenes and Instantiate: a view is a JSON node
-// {"name", "active", "position", "size", "components": {"Type": {values}}, "children": [...]}
+// {"name", "active", "position", "size", "scale", "components": {"Type": {values}}, "children": [...]}
 // and a scene file a JSON array of root nodes. Component values are set by Json.NET; a field of a
 // Transform/Component/GameObject type takes a path relative to the view's root.
 using System;
@@ -38,6 +38,7 @@ namespace UnityEngine
             var rect = (RectTransform)go.transform;
             if (node["position"] is JArray p) rect.localPosition = new Vector3((float)p[0], (float)p[1], p.Count > 2 ? (float)p[2] : 0);
             if (node["size"] is JArray s) rect.sizeDelta = new Vector2((float)s[0], (float)s[1]);
+            if (node["scale"] is JArray k) rect.localScale = new Vector3((float)k[0], (float)k[1], (float)k[2]);
             if (node["components"] is JObject components)
             {
                 foreach (var property in components.Properties())
