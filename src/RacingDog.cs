@@ -77,8 +77,8 @@ public class RacingDog : MonoBehaviour, IPointerClickHandler
 		PosAndAngle posAndAngle = GetDogPosition();
 		float speed = box.stage.GetSpeed(box.data.ID);
 		if (box.data.DogeRunStateNow == DogeRunState.Clicked) {
-			// A tapped dog runs at half speed until DelayedSlow resets it.
-			speed *= 2;
+			// A tapped dog's lap time halves (twice as fast) until DelayedSlow resets it.
+			speed /= 2;
 		}
 		if (tail != null) {
 			TrailRenderer trail = tail.GetComponent<TrailRenderer>();

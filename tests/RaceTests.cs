@@ -37,7 +37,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void ATappedRacerRunsAtHalfSpeedForThreeSeconds()
+    public void ATappedRacerRunsTwiceAsFastForThreeSeconds()
     {
         var play = Racing(1);
         var racer = play.Find("P/BackgroundLayer/DogShadow/RacingDog(Clone)");
@@ -48,7 +48,7 @@ public class RaceTests
         y = racer.localPosition.y;
         play.Step(10);
         Assert.Equal(DogeRunState.Clicked, play.Stage.boxes[1].data.DogeRunStateNow);
-        Assert.Equal(normal / 2, racer.localPosition.y - y, 1);
+        Assert.Equal(normal * 2, racer.localPosition.y - y, 1);
         play.Step(180);
         Assert.Equal(DogeRunState.Normal, play.Stage.boxes[1].data.DogeRunStateNow);
     }
