@@ -63,9 +63,12 @@ public class PlayerTests
         const string footprints = "P/BackgroundLayer/RunwayPanel/Runway/Footprints";
         Assert.True(play.Find("P/OtherLayer/Finger").gameObject.activeSelf);
         Assert.False(play.Find("P/BackgroundLayer/Settings").gameObject.activeSelf);
-        play.Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy").Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy");
+        play.Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy");
+        Thread.Sleep(10500);
+        play.Step(2).Tap("P/BackgroundLayer/RunwayPanel/Runway/Buy");
         Assert.Equal(new[] { "Cat1_1", "Cat1_1" }, play.Dogs.Take(2));
         Assert.Equal(NoobStepType.Merge1, Step());
+        Assert.True(play.Find("P/OtherLayer/Finger").gameObject.activeSelf);
 
         play.Drag(play.Dog(0), play.Dog(1)).Drag(play.Dog(1), play.Find(footprints));
         Assert.Equal(new[] { "Cat1_1", "Cat1_1" }, play.Dogs.Take(2));

@@ -237,7 +237,7 @@ namespace UnityEngine
                 return coroutine;
             }
             Advance(coroutine);
-            return coroutine;
+            return coroutine.done ? null : coroutine; // as the engine, no handle for a routine that ended at once
         }
 
         static void Resume(Waiting wait)
