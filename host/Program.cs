@@ -112,7 +112,7 @@ namespace Host
             var go = node.gameObject;
             var line = new string(' ', depth * 2) + node.name + (go.activeSelf ? "" : " (inactive)") + " " + node.position;
             var components = go.GetComponents<Component>().Where(c => !(c is Transform)).ToList();
-            if (components.Count > 0) line += " [" + string.Join(", ", components.Select(c => c.GetType().Name)) + "]";
+            if (components.Count > 0) line += " [" + string.Join(", ", components.Select(c => c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""))) + "]";
             var text = go.GetComponent<Text>();
             if (text != null) line += " \"" + text.text + "\"";
             var selectable = go.GetComponent<Selectable>();

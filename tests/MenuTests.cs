@@ -83,6 +83,9 @@ public class MenuTests
         var items = play.Find("P/PopupLayer/Album(Clone)").GetComponentsInChildren<AlbumItem>();
         Assert.Equal(12, items.Length);
         Assert.Equal(new[] { true, true, true, false }, items.Take(4).Select(i => i.GetComponent<Button>().interactable));
+        var marks = play.Find("P/PopupLayer/Album(Clone)/UIAlbum/UI_album/Controls/Footprints").GetComponentsInChildren<FootprintItem>();
+        play.Drag("P/PopupLayer/Album(Clone)/UIAlbum/UI_album/Controls/Scroll View", "P/BackgroundLayer/RunwayPanel/Runway/Footprints");
+        Assert.Equal(new[] { false, true }, marks.Select(m => m.selected));
         play.Tap("P/PopupLayer/Album(Clone)/UIAlbum/UI_album/Controls/Scroll View/Viewport/Content/AlbumPage(Clone)/AlbumItem(Clone)[3]");
         Assert.Null(play.Popup<Share>());
 

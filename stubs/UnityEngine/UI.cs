@@ -160,9 +160,21 @@ namespace UnityEngine.UI
         public float value { get; set; }
     }
 
-    public class ScrollRect : MonoBehaviour
+    public class ScrollRect : MonoBehaviour, IDragHandler
     {
+        public RectTransform content;
+
         public float horizontalNormalizedPosition { get; set; }
+
+        /// <summary>Follows a drag: the content's children stand side by side, as its layout puts them, and
+        /// the position moves by the drag's share of the width that scrolls past the view.</summary>
+        public void OnDrag(PointerEventData eventData)
+        {
+            var scrollable = -((RectTransform)transform).sizeDelta.x;
+            foreach (RectTransform child in content) scrollable += child.sizeDelta.x;
+            var move = transform.InverseTransformPoint(eventData.position) - transform.InverseTransformPoint(eventData.position - eventData.delta);
+            if (scrollable > 0) horizontalNormalizedPosition -= move.x / scrollable;
+        }
     }
 
     public class CanvasScaler : MonoBehaviour
