@@ -43,6 +43,15 @@ public class Play
         return Step(3);
     }
 
+    /// <summary>Quit (which saves), then a fresh scene started from that save, one frame in.</summary>
+    public Play Restart()
+    {
+        Engine.Quit();
+        Engine.Reset();
+        Engine.LoadScene("MainScene");
+        return Step();
+    }
+
     public Play Step(int frames = 1, float deltaTime = 1 / 60f)
     {
         for (int i = 0; i < frames; i++) Engine.Step(deltaTime);

@@ -41,10 +41,7 @@ public class ShopTests
         Assert.Equal("624", rows[2].Find("Buy/Text").GetComponent<Text>().text);
         Assert.True(rows[2].Find("Buy/20Per").GetComponent<Image>().enabled);
 
-        Engine.Quit();
-        Engine.Reset();
-        Engine.LoadScene("MainScene");
-        play.Step();
+        play.Restart();
         Assert.Contains(play.Stage.boxes, b => b.data.IsCage && b.cage.cageType == CageType.Cage);
     }
 

@@ -20,13 +20,10 @@ public class SystemTests
         play.Tap("P/BackgroundLayer/Accelerator").Wait(5);
         Assert.Equal(2, Saved().StageDatas[0].DogePlaceStates.Count(p => p.ID == "Cat1_1"));
         play.Wait(1);
-        Engine.Quit();
         var racer = play.Stage.boxes.Single(b => b.data.IsOnRace);
         var (index, at, money) = (play.Stage.boxes.IndexOf(racer), racer.racingDog.transform.localPosition, play.Data.Money);
 
-        Engine.Reset();
-        Engine.LoadScene("MainScene");
-        play.Step();
+        play.Restart();
         Assert.Equal(3, play.Data.Level);
         Assert.Equal(4, play.Data.Exp);
         Assert.Equal(money, play.Data.Money, 3);
