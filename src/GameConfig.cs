@@ -243,9 +243,10 @@ public class GameConfig
             {
                 float diffX = oldPos.Position.x - left;
                 // Arc branches recover the angle from the arc's centre with Atan and take (π/2 −
-                // angle)·r as the arc remaining before its end.
+                // |angle|)·r as the arc remaining before its end; here and on the bottom-right
+                // arc Atan gives a negative angle.
                 float angle = Mathf.Atan((oldPos.Position.y - top) / diffX);
-                var d = (percent90 - angle) * r;
+                var d = (percent90 + angle) * r;
                 if (d > distance)
                 {
                     angle = Mathf.PI + angle - distance / r;
@@ -309,7 +310,7 @@ public class GameConfig
                 float diffX = oldPos.Position.x - right;
                 float diffY = oldPos.Position.y + top;
                 float angle = Mathf.Atan(diffY / diffX);
-                var d = (percent90 - angle) * r;
+                var d = (percent90 + angle) * r;
                 if (d > distance)
                 {
                     angle = angle - distance / r;
@@ -319,7 +320,7 @@ public class GameConfig
                 else
                 {
                     distance -= d;
-                    oldPos = new PosAndAngle(-right, -top - r, 0);
+                    oldPos = new PosAndAngle(right, -top - r, 0);
                 }
             }
             else if (oldPos.Position.x > -right && oldPos.Position.y >= -top - r - deltaX)

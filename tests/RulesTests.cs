@@ -76,6 +76,9 @@ public class RulesTests
         for (int i = 0; i < 50; i++) pos = GameConfig.CalculatePosAndAngle(pos, 0.1f, 10);
         Assert.Equal(-440, pos.Position.x, 2);
         Assert.Equal(0, pos.Position.y, 1);
+        pos = GameConfig.CalculatePosAndAngle(new PosAndAngle(440, 0, 90), 2.5f, 10);
+        Assert.Equal(0, pos.Position.x, 1);
+        Assert.Equal(-740, pos.Position.y, 1);
         Assert.Null(GameConfig.CalculatePosAndAngle(new PosAndAngle(-200, 0, 0), 0.1f, 10));
     }
 }
