@@ -44,7 +44,7 @@ public class Footprints : MonoBehaviour
             {
                 Toggle onToggle = transform.Find("Footprint" + (i + 1)).gameObject.GetComponent<Toggle>();
 
-                if (onToggle.gameObject.activeInHierarchy && (onToggle.isOn == false))
+                if (onToggle.gameObject.activeInHierarchy && (onToggle.isOn == true))
                 {
                     value += 1;
                 }

@@ -23,6 +23,7 @@ public class RaceTests
         play.Drag(play.Dog(0), play.Find(Footprints)).Step();
         Assert.True(play.Stage.boxes[0].data.IsOnRace);
         Assert.Equal("1/1", play.Text("P/OtherLayer/Board/Normal/Text"));
+        Assert.Equal(1, play.Get<Footprints>(Footprints).Current);
         Assert.Equal("2/s", play.Text("P/BackgroundLayer/MoneyPanel/Money/MoneyPerSecond"));
 
         play.Drag(play.Dog(1), play.Find(Footprints)).Step();
