@@ -72,6 +72,13 @@ public class SystemTests
         Assert.False(play.Get<Button>("P/BackgroundLayer/Accelerator").interactable);
         play.Step();
         Assert.True(play.Get<Button>("P/BackgroundLayer/Accelerator").interactable);
+
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        play = new Play().Start();
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        Assert.True(play.Logged("Flurry: started with key placeholder-flurry-ios-api-key"));
+        Assert.True(play.Logged("Admob: initialized placeholder-admob-ios-app-id"));
+        Assert.True(play.Logged("Admob: loading placeholder-admob-ios-video-id"));
     }
 
     [Theory]

@@ -20,8 +20,7 @@ namespace Backend {
 
         public override void InitService(Action onAdStateChanged)
         {            
-            // Only the android block of the config is read here.
-            MobileAds.Initialize(config.android.appid);
+            MobileAds.Initialize(config.platform.appid);
 
             // Whichever of rewarded or closed arrives first clears both callbacks, so the caller
             // gets at most one of them per show.
@@ -108,7 +107,7 @@ namespace Backend {
             if (RewardBasedVideoAd.Instance.IsLoaded()) return;
 
             Debug.Log("AdmobService.CacheRewardedVideo");
-            var adUnitId = config.android.videoid;
+            var adUnitId = config.platform.videoid;
             var request = new AdRequest.Builder()
                     .AddTestDevice("5A60C6E5088E94FDE4875B7B568CD7FF")
                     .AddTestDevice("D297C399849CCD43CC46A9706A879F77")
@@ -147,7 +146,7 @@ namespace Backend {
         }
 
         void CreateInterstitial(Action onAdStateChanged) {            
-            var adUnitId = config.android.insterstitial;
+            var adUnitId = config.platform.insterstitial;
             // A loaded ad is kept; otherwise the old one is destroyed and replaced by a new ad
             // with fresh handlers.
             if (interstitial != null) {

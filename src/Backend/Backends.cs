@@ -34,8 +34,8 @@ namespace Backend {
                 }
             }
 
-            // The analytics key comes from the android app id of the log block.
-            var flurryKey = config.log.android.appid;
+            // The analytics key comes from the running platform's app id in the log block.
+            var flurryKey = config.log.platform.appid;
          
             new Flurry.Builder()
             .WithCrashReporting(true)
@@ -181,6 +181,9 @@ namespace Backend {
 
         public PlatformConfig ios;
         public PlatformConfig android;
+
+        /// <summary>The ios block on an iPhone, else the android block.</summary>
+        public PlatformConfig platform => Application.platform == RuntimePlatform.IPhonePlayer ? ios : android;
     }
 
     public class PlatformConfig {
