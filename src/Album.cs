@@ -61,8 +61,8 @@ public class Album : MonoBehaviour
         var points = new List<float>();
         for (int i = 0; i < dogsCounter; i++)
         {
-            // Normalised scroll stop per page. Example: 3 pages give 0, 0.5 and 1.
-            points.Add(1f * i/(dogsCounter - 1));
+            // Normalised scroll stop per page. Example: 3 pages give 0, 0.5 and 1; one page gives 0.
+            points.Add(1f * i/Mathf.Max(dogsCounter - 1, 1));
         }
         
         var contentInHelper = transform.Find("UIAlbum/UI_album/Controls/Scroll View").GetComponent<ScrollRectHelper>();
