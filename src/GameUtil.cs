@@ -121,7 +121,7 @@ public class GameUtil
         var filepath = System.IO.Path.Combine(Application.streamingAssetsPath, filename);
         if (Application.platform == RuntimePlatform.Android)
         {
-            UnityWebRequest req = UnityWebRequest.Get(filepath);
+            using UnityWebRequest req = UnityWebRequest.Get(filepath);
             var async = req.SendWebRequest();
             while (!async.isDone) ;
             if (req.isNetworkError || req.isHttpError)

@@ -28,7 +28,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         string path;
 
@@ -46,6 +46,9 @@ namespace UnityEngine.Networking
             else isNetworkError = true;
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
+
+        /// <summary>The engine frees the native request here; this stand-in holds none.</summary>
+        public void Dispose() { }
     }
 }
 
