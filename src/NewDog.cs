@@ -56,7 +56,7 @@ public class NewDog : MonoBehaviour
             int order = GetComponentInParent<Canvas>().sortingOrder;
             var stars = Instantiate(starsPrefab, transform);
             stars.GetComponent<ParticleSystemRenderer>().sortingOrder = order + 1;
-            Destroy(stars, stars.main.duration);
+            Destroy(stars.gameObject, stars.main.duration);
 
             StartCoroutine(FadeOutButton(button));
         };
