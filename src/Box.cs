@@ -70,8 +70,7 @@ public class Box : MonoBehaviour
             idleDog.LoadRacingDog(new PosAndAngle(worldPos.x, worldPos.y, posAndAngle.Angle));
             staticDog.gameObject.SetActive(true);
             data.IsOnRace = true;
-            // Maps the accelerator to the run state: 1 when faster, otherwise 0.
-            data.DogeRunStateNow = (DogeRunState)(stage.accelerator.IsFaster() ? 1 : 0);
+            data.DogeRunStateNow = stage.accelerator.IsFaster() ? DogeRunState.Fast : DogeRunState.Normal;
             state = BoxState.IsOnRace;
             stage.UpdateFootprints();
             stage.UpdateBoard();

@@ -81,7 +81,7 @@ public class GameUtil
         if (character.Length == 1)
         {
             ASCIIEncoding encoding = new ASCIIEncoding();
-            return (int)encoding.GetBytes(character)[0];
+            return encoding.GetBytes(character)[0];
         }
         else
         {

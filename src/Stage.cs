@@ -1686,9 +1686,9 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 	internal void Profit(double profit, Vector3 fromPos)
 	{
 		controller.PlayEffect("CoinDing");
-		var profitView = (ParticleSystem)Instantiate(profitPrefab, otherLayer);
+		var profitView = Instantiate(profitPrefab, otherLayer);
 		profitView.transform.localPosition = fromPos;
-		var addMoney = (GameObject)Instantiate(addMoneyPrefab, otherLayer);
+		var addMoney = Instantiate(addMoneyPrefab, otherLayer);
 		addMoney.transform.localPosition = fromPos;
 		addMoney.transform.Find("Text").GetComponent<Text>().text = GameUtil.FormatNumber(profit);
 		data.Money += profit;
