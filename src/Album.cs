@@ -24,7 +24,6 @@ public class Album : MonoBehaviour
         var content = transform.Find("UIAlbum/UI_album/Controls/Scroll View/Viewport/Content");
         var footprints = transform.Find("UIAlbum/UI_album/Controls/Footprints");
 
-        string currentId = GameConfig.Shared.GetDogID(stage.stageType, 0);
         int index = 0;
         int max = GameConfig.Shared.MaxDogs[stage.stageType];
         

@@ -225,9 +225,8 @@ public class Box : MonoBehaviour
         cage.transform.localScale = transform.localScale;
         cage.transform.position = transform.position;
         cage.GetComponent<Image>().color = Color.clear;
-        Cage cageComp = cage.GetComponent<Cage>();
-        cageComp.cageType = cageType;
-        cageComp.dogID = dogID;
+        cage.cageType = cageType;
+        cage.dogID = dogID;
         cage.box = this;
 
         data.IsCage = true;

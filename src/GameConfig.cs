@@ -383,8 +383,7 @@ public class GameConfig
     internal double GetCostMoney(string dogID, int times = 0, bool is20Per = false)
     {
         double eRate = 0.1613;
-        var c = DogConfigs[dogID].BaseCost * Math.Exp(eRate * times) * (is20Per ? 0.8 : 1);
-        return c;
+        return DogConfigs[dogID].BaseCost * Math.Exp(eRate * times) * (is20Per ? 0.8 : 1);
     }
 
     /// <summary>
@@ -404,7 +403,7 @@ public class GameConfig
     {
         racingDog.transform.localPosition = new Vector3(posAndAngle.Position.x, posAndAngle.Position.y);
         racingDog.transform.eulerAngles = new Vector3(0, 0, posAndAngle.Angle);
-        var box = racingDog.GetComponent<RacingDog>().box;
+        var box = racingDog.box;
         if (box != null)
         {
             box.data.NowPos = posAndAngle;
@@ -479,7 +478,6 @@ public class GameConfig
     {
         var iaps = Shared.multipleIAPs[stageType];
         int multiple = 1;
-        int i = 0;
         foreach (var iap in iaps)
         {
             if (PlayerPrefs.GetInt(iap, 0) == 0)
@@ -487,7 +485,6 @@ public class GameConfig
                 break;
             }
             multiple *= 2;
-            i++;
         }
         return multiple;
     }

@@ -123,8 +123,6 @@ public class GameController : MonoBehaviour
 
         bool muteEffect = PlayerPrefs.GetInt(GameConfig.MuteEffectKey, 0) == 1;
         this.MuteEffect(muteEffect);
-
-        var ss = state.StageDatas[0].DogeHave.Count;
     }
 
     void Start()

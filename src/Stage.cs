@@ -841,8 +841,8 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 		yield return new WaitForEndOfFrame();
 		var current = dogShadow.GetComponentsInChildren<RacingDog>().Count();
 		var total = GetRacingDogCapacity();
-		footprints.GetComponent<Footprints>().Current = current;
-		footprints.GetComponent<Footprints>().Total = total;
+		footprints.Current = current;
+		footprints.Total = total;
 	}
 
 	internal void UpdateBoard()
@@ -1645,8 +1645,6 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 				// 更新空闲的狗
 				if (box.idleDog != null)
 				{
-					var sprite = GameConfig.Shared.GetDogSprite(box.staticDog.dogID);
-					var rect = sprite.rect;
 					box.idleDog.transform.position = box.staticDog.transform.position;
 					box.idleDog.transform.localScale = box.transform.localScale;
 				}
