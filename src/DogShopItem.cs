@@ -147,14 +147,14 @@ public class DogShopItem : MonoBehaviour
             if (needMoney <= stage.data.Money)
             {
                 int rateOfBuyUpgrade = GameConfig.RateOfBuyUpgrade;
-                string nextDogID2 = GameConfig.Shared.DogConfigs[dogID].Next;
+                string upgradeDogID = GameConfig.Shared.DogConfigs[dogID].Next;
                 // Roughly a 1 in RateOfBuyUpgrade chance to offer an upgrade, and only when a next
                 // dog exists and an ad is ready. The popup then settles the purchase and the
                 // discount.
-                if (nextDogID2 != "None" && is20PerAdClient.HasRewardedVideo && UnityEngine.Random.Range(0, rateOfBuyUpgrade) == 0)
+                if (upgradeDogID != "None" && is20PerAdClient.HasRewardedVideo && UnityEngine.Random.Range(0, rateOfBuyUpgrade) == 0)
                 {
                     stage.boxes[boxIndex].state = BoxState.Booking;
-                    ShowBuyUpgrade(boxIndex, needMoney, nextDogID2);
+                    ShowBuyUpgrade(boxIndex, needMoney, upgradeDogID);
                 }
                 else
                 {

@@ -250,10 +250,10 @@ public class GameConfig
                 if (d > distance)
                 {
                     angle = Mathf.PI + angle - distance / r;
-                    float eulerAngle2 = angle * 180 / Mathf.PI;
+                    float eulerAngle = angle * 180 / Mathf.PI;
                     // Angle offsets keep the sprite facing along the track; the straights use
                     // -180, 90, 0 and 270.
-                    return new PosAndAngle(Mathf.Cos(angle) * r + left, Mathf.Sin(angle) * r + top, eulerAngle2 - 270);
+                    return new PosAndAngle(Mathf.Cos(angle) * r + left, Mathf.Sin(angle) * r + top, eulerAngle - 270);
                 }
                 else
                 {
@@ -283,8 +283,8 @@ public class GameConfig
                 if (d > distance)
                 {
                     angle = percent90 - angle - distance / r;
-                    float eulerAngle2 = angle * 180 / Mathf.PI;
-                    return new PosAndAngle(Mathf.Cos(angle) * r + right, Mathf.Sin(angle) * r + top, eulerAngle2 + 90);
+                    float eulerAngle = angle * 180 / Mathf.PI;
+                    return new PosAndAngle(Mathf.Cos(angle) * r + right, Mathf.Sin(angle) * r + top, eulerAngle + 90);
                 }
                 else
                 {
@@ -314,8 +314,8 @@ public class GameConfig
                 if (d > distance)
                 {
                     angle = angle - distance / r;
-                    float eulerAngle2 = angle * 180 / Mathf.PI;
-                    return new PosAndAngle(Mathf.Cos(angle) * r + right, Mathf.Sin(angle) * r - top, eulerAngle2 + 90);
+                    float eulerAngle = angle * 180 / Mathf.PI;
+                    return new PosAndAngle(Mathf.Cos(angle) * r + right, Mathf.Sin(angle) * r - top, eulerAngle + 90);
                 }
                 else
                 {
@@ -345,8 +345,8 @@ public class GameConfig
                 if (d > distance)
                 {
                     angle = 3 * percent90 - angle - distance / r;
-                    float eulerAngle2 = angle * 180 / Mathf.PI;
-                    return new PosAndAngle(Mathf.Cos(angle) * r - right, Mathf.Sin(angle) * r - top, eulerAngle2 + 90);
+                    float eulerAngle = angle * 180 / Mathf.PI;
+                    return new PosAndAngle(Mathf.Cos(angle) * r - right, Mathf.Sin(angle) * r - top, eulerAngle + 90);
                 }
                 else
                 {

@@ -276,10 +276,10 @@ public class IdleDog : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragH
             }
             else
             {
-                var otherBox2 = CheckSwapToBox();
-                if (otherBox2 != null)
+                var swapBox = CheckSwapToBox();
+                if (swapBox != null)
                 {
-                    SwapToBox(otherBox2);
+                    SwapToBox(swapBox);
                 }
                 else
                 {

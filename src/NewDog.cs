@@ -58,7 +58,7 @@ public class NewDog : MonoBehaviour
             stars.GetComponent<ParticleSystemRenderer>().sortingOrder = order + 1;
             Destroy(stars.gameObject, stars.main.duration);
 
-            StartCoroutine(FadeOutButton(button));
+            StartCoroutine(ScaleOutButton(button));
         };
     }
 
@@ -68,9 +68,9 @@ public class NewDog : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, this scales the button up from 0 to 1 in 0.1 steps per frame.
+    /// Scales the button up from 0 to 1 in 0.1 steps per frame.
     /// </summary>
-    IEnumerator FadeOutButton(Button button)
+    IEnumerator ScaleOutButton(Button button)
     {
         var scale = 0f;
         button.transform.localScale = new Vector3(scale, scale, scale);

@@ -35,9 +35,9 @@ public class Settings : MonoBehaviour
 		});
 		Toggle effect = this.transform.Find("UISetting/UI_setting/Controls/Effect").GetComponent<Toggle>();
 		effect.isOn = PlayerPrefs.GetInt(GameConfig.MuteEffectKey, 0) == 0;
-		effect.onValueChanged.AddListener((bool noteMute) => {
-			PlayerPrefs.SetInt(GameConfig.MuteEffectKey, noteMute ? 0 : 1);
-			controller.MuteEffect(!noteMute);
+		effect.onValueChanged.AddListener((bool notMute) => {
+			PlayerPrefs.SetInt(GameConfig.MuteEffectKey, notMute ? 0 : 1);
+			controller.MuteEffect(!notMute);
 			controller.PlayEffect("skill_on");
 		});
 		themeButton = this.transform.Find("UISetting/UI_setting/Controls/Theme").GetComponent<Button>();

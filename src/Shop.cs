@@ -111,8 +111,8 @@ public class Shop : MonoBehaviour {
 		Text title = transform.Find("UIShop22/UI_shop_2_2/Controls/Image/Extra/ExtraTitle").GetComponent<Text>();
 		title.text = GameConfig.Shared.GetLocalString("IAP_MaxAway");
 
-		Text title2 = transform.Find("UIShop22/UI_shop_2_2/Controls/Title").GetComponent<Text>();
-		title2.text = GameConfig.Shared.GetLocalString(current);
+		Text productTitle = transform.Find("UIShop22/UI_shop_2_2/Controls/Title").GetComponent<Text>();
+		productTitle.text = GameConfig.Shared.GetLocalString(current);
 
         rotatePanel = transform.Find("UIShop22/UI_shop_2_2/Controls/Image/Extra/RotatePanel");
 

@@ -439,8 +439,8 @@ public class Stage : MonoBehaviour, IPointerClickHandler
 				if (validBoxes.Any())
 				{
 					var speed = 2;
-					var oracle = validBoxes.ToArray();
-					var from = oracle[UnityEngine.Random.Range(0, oracle.Length)];
+					var candidates = validBoxes.ToArray();
+					var from = candidates[UnityEngine.Random.Range(0, candidates.Length)];
 					// Boxes 0, 2, 4, 6 and 8 are preferred in that order, and the random pick is
 					// used only if none of them qualifies. In most layouts the even indexes sit in
 					// the left column.
