@@ -166,11 +166,11 @@ public class DogShopItem : MonoBehaviour
         });
         // Rows within four levels of the best dog cannot be bought and show the dog four levels up
         // instead. The displayed number is 1-based.
-        buyButton.gameObject.SetActive(dogIndex <= maxDogIndex - 4);
+        buyButton.gameObject.SetActive(dogIndex <= maxDogIndex - indexSpan);
 
         transform.Find("CanNotBuy/Dog").GetComponent<Image>().sprite = GameConfig.Shared.GetDogSprite(nextDogID);
         transform.Find("CanNotBuy/Dog/Index").GetComponent<Text>().text = (nextDogIndex + 1).ToString();
-        transform.Find("CanNotBuy").gameObject.SetActive(dogIndex > maxDogIndex - 4);
+        transform.Find("CanNotBuy").gameObject.SetActive(dogIndex > maxDogIndex - indexSpan);
 
         stage.data.OnMoneyChanged += OnMoneyChanged;
         stage.data.DogeBuyStates[dogID].OnTimesChanged += OnTimesChanged;
