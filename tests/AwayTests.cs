@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Jobs 11, 12 and 13: the accelerator, offline earnings and the income packs.</summary>
+/// <summary>The accelerator, offline earnings and the income packs.</summary>
 public class AwayTests
 {
     /// <summary>A save at the level with one Cat1_1 racing, left some seconds ago.</summary>

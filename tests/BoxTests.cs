@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 2, 3, 4, 7 and 9: buying, moving, swapping, merging, selling and cages.</summary>
+/// <summary>Buying, moving, swapping, merging, selling and cages.</summary>
 public class BoxTests
 {
     const string Buy = "P/BackgroundLayer/RunwayPanel/Runway/Buy";

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8 and 9: levelling up from merges, and cages.</summary>
+/// <summary>Levelling up from merges, and cages.</summary>
 public class LevelTests
 {
     /// <summary>A save at the level with pairs of the given dog from box 0, every dog up to it owned.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 14 to 18: settings, theme, rate, album and share, help.</summary>
+/// <summary>Settings, theme, rate, album and share, help.</summary>
 public class MenuTests
 {
     const string Settings = "P/PopupLayer/Settings(Clone)/UISetting/UI_setting/Controls/";

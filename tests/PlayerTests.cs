@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 19 to 21: the runner, the idle guide and the tutorial.</summary>
+/// <summary>The runner, the idle guide and the tutorial.</summary>
 public class PlayerTests
 {
     const string Runner = "P/DogLayer/MaoXian(Clone)";

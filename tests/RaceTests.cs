@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5 and 6: racing round the track for coins, and recalling a dog.</summary>
+/// <summary>Racing round the track for coins, and recalling a dog.</summary>
 public class RaceTests
 {
     const string Footprints = "P/BackgroundLayer/RunwayPanel/Runway/Footprints";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: number format, prices, exp, the dog chain, packs, the track.</summary>
+/// <summary>The rules the game rests on: number format, prices, exp, the dog chain, packs, the track.</summary>
 public class RulesTests
 {
     [Theory]

@@ -4,7 +4,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 10 and 13: the dog shop, and the income packs.</summary>
+/// <summary>The dog shop, and the income packs.</summary>
 public class ShopTests
 {
     const string Rows = "P/PopupLayer/DogShop(Clone)/UIAlbum/UI_album/Controls/Scroll View/Viewport/Content";

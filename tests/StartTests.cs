@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1 through the host's own start: the splash, then a new game.</summary>
+/// <summary>The host's own start: the splash, then a new game.</summary>
 public class StartTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 22 to 26: saving, reminders, ads, screen fit and the splash's light.</summary>
+/// <summary>Saving, reminders, ads, screen fit and the splash's light.</summary>
 public class SystemTests
 {
     static GameState Saved() => JsonConvert.DeserializeObject<GameState>(PlayerPrefs.GetString(GameConfig.GameStateKey));
